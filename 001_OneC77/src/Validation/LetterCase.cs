@@ -1,0 +1,12 @@
+namespace Validation;
+
+internal enum LetterCase
+{
+    /// <summary>
+    /// Upper cases take even values and lower cases odd ones.
+    /// </summary>
+    UpperA = 0,
+    LowerA = 1,
+    UpperB = 2,
+    LowerB = 3
+}
