@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Antlr4.Runtime;
+using LetterCode = Validation.LetterCase;
 namespace Ast
 {
     internal sealed record TreeNode(LetterCode Kind, string Text, List<uint> Children);

@@ -20,7 +20,7 @@ internal sealed class ResyncErrorStrategy : DefaultErrorStrategy
         // The boundary token is left in the stream so the enclosing statement or block rule can
         // match it and parsing resumes there; EOF always ends the loop.
         var input = recognizer.InputStream;
-        while (input.LA(1) != TokenConstants.Eof && !IsRecoveryToken(input.LA(1)))
+        while (input.LA(1) != TokenConstants.EOF && !IsRecoveryToken(input.LA(1)))
         {
             recognizer.Consume();
         }
@@ -96,7 +96,7 @@ internal sealed class ParserErrorListener(string source, string filePath, Diagno
         // missing symbol, are placed at end of source.
         var index = offendingSymbol is null || offendingSymbol.StartIndex < 0 ? source.Length : offendingSymbol.StartIndex;
         // Length is never below 1, so an EOF or empty token still marks one character.
-        var length = offendingSymbol is null || offendingSymbol.Type == TokenConstants.Eof ? 1 : Math.Max(1, offendingSymbol.Text.Length);
+        var length = offendingSymbol is null || offendingSymbol.Type == TokenConstants.EOF ? 1 : Math.Max(1, offendingSymbol.Text.Length);
         var position = PositionCalculator.GetPosition(source, index);
         collector.Add(new SyntaxDiagnostic(
             CreateCode(offendingSymbol, msg), DiagnosticSeverity.Error, msg, filePath, position.Line, position.Column, index, length, offendingSymbol?.Text));

@@ -50,7 +50,7 @@ internal sealed class SourceChecker(string source, string filePath, SyntaxCheckO
             token = lexer.NextCustomToken();
             tokens.Add(token);
         }
-        while (token.Type != TokenConstants.Eof);
+        while (token.Type != TokenConstants.EOF);
         adaptTokens?.Invoke(tokens);
 
         var tokenStream = new CommonTokenStream(new ListTokenSource(tokens));
@@ -220,7 +220,7 @@ internal sealed class SourceChecker(string source, string filePath, SyntaxCheckO
             tree = parser.module();
         }
 
-        if (parser.InputStream.LA(1) != TokenConstants.Eof)
+        if (parser.InputStream.LA(1) != TokenConstants.EOF)
         {
             // Trailing tokens are reported once and never consumed.
             parser.NotifyErrorListeners(StringTable.DecodedText3());

@@ -44,7 +44,7 @@ public sealed record ValidationContext
     public IReadOnlyList<ExternalComponentContract> ExternalComponents { get; init; } = Array.Empty<ExternalComponentContract>();
 
     /// <summary>Caller-asserted completeness. Missing context avoids false unresolved-reference findings.</summary>
-    public ContextCompleteness Completeness { get; init; } = ContextCompleteness.Incomplete;
+    public ContextCompleteness Completeness { get; init; } = ContextCompleteness.Partial;
 }
 
 /// <summary>Request for deterministic identifier validation over a module or BSL fragment.</summary>

@@ -1,0 +1,6 @@
+namespace Ast
+{
+    internal enum ShortCode
+    {
+    }
+}

@@ -1,0 +1,71 @@
+// Stand-in for the project's hidden string table: each member returns its own name in place of
+// the string it hides. Only the members that the code calls are here.
+namespace StringData;
+
+internal static class StringTable
+{
+    public static string DecodedText0() => nameof(DecodedText0);
+    public static string DecodedText1() => nameof(DecodedText1);
+    public static string DecodedText2() => nameof(DecodedText2);
+    public static string DecodedText3() => nameof(DecodedText3);
+    public static string DecodedText4() => nameof(DecodedText4);
+    public static string DecodedText5() => nameof(DecodedText5);
+    public static string DecodedText6() => nameof(DecodedText6);
+    public static string DecodedText7() => nameof(DecodedText7);
+    public static string DecodedText8() => nameof(DecodedText8);
+    public static string DecodedText9() => nameof(DecodedText9);
+    public static string DecodedText10() => nameof(DecodedText10);
+    public static string DecodedText11() => nameof(DecodedText11);
+    public static string DecodedText12() => nameof(DecodedText12);
+    public static string DecodedText18() => nameof(DecodedText18);
+    public static string DecodedText19() => nameof(DecodedText19);
+    public static string DecodedText20() => nameof(DecodedText20);
+    public static string DecodedText21() => nameof(DecodedText21);
+    public static string DecodedText22() => nameof(DecodedText22);
+    public static string DecodedText23() => nameof(DecodedText23);
+    public static string DecodedText24() => nameof(DecodedText24);
+    public static string DecodedText25() => nameof(DecodedText25);
+    public static string DecodedText74() => nameof(DecodedText74);
+    public static string DecodedText75() => nameof(DecodedText75);
+    public static string DecodedText76() => nameof(DecodedText76);
+    public static string DecodedText77() => nameof(DecodedText77);
+    public static string DecodedText78() => nameof(DecodedText78);
+    public static string DecodedText79() => nameof(DecodedText79);
+    public static string DecodedText80() => nameof(DecodedText80);
+    public static string DecodedText81() => nameof(DecodedText81);
+    public static string DecodedText82() => nameof(DecodedText82);
+    public static string DecodedText83() => nameof(DecodedText83);
+    public static string DecodedText84() => nameof(DecodedText84);
+    public static string DecodedText85() => nameof(DecodedText85);
+    public static string DecodedText86() => nameof(DecodedText86);
+    public static string DecodedText87() => nameof(DecodedText87);
+    public static string DecodedText88() => nameof(DecodedText88);
+    public static string DecodedText89() => nameof(DecodedText89);
+    public static string DecodedText90() => nameof(DecodedText90);
+    public static string DecodedText91() => nameof(DecodedText91);
+    public static string DecodedText92() => nameof(DecodedText92);
+    public static string DecodedText93() => nameof(DecodedText93);
+    public static string DecodedText94() => nameof(DecodedText94);
+    public static string DecodedText95() => nameof(DecodedText95);
+    public static string DecodedText96() => nameof(DecodedText96);
+    public static string DecodedText97() => nameof(DecodedText97);
+    public static string DecodedText98() => nameof(DecodedText98);
+    public static string DecodedText99() => nameof(DecodedText99);
+    public static string DecodedText100() => nameof(DecodedText100);
+    public static string DecodedText101() => nameof(DecodedText101);
+    public static string DecodedText102() => nameof(DecodedText102);
+    public static string DecodedText103() => nameof(DecodedText103);
+    public static string DecodedText104() => nameof(DecodedText104);
+    public static string DecodedText105() => nameof(DecodedText105);
+    public static string DecodedText106() => nameof(DecodedText106);
+    public static string DecodedText107() => nameof(DecodedText107);
+    public static string DecodedText108() => nameof(DecodedText108);
+    public static string DecodedText109() => nameof(DecodedText109);
+    public static string DecodedText110() => nameof(DecodedText110);
+    public static string DecodedText111() => nameof(DecodedText111);
+    public static string DecodedText112() => nameof(DecodedText112);
+    public static string DecodedText263() => nameof(DecodedText263);
+    public static string DecodedText264() => nameof(DecodedText264);
+    public static string DecodedText265() => nameof(DecodedText265);
+    public static string DecodedText266() => nameof(DecodedText266);
+}
