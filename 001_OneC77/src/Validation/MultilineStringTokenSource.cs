@@ -58,7 +58,7 @@ internal sealed class MultilineStringTokenSource : OneC77Lexer, ITokenSource {
 
     private bool TryReadMultilineString()
     {
-        int offset = 1;
+        int offset = 2;
         bool hasContinuation = false;
         while (true)
         {
@@ -80,7 +80,7 @@ internal sealed class MultilineStringTokenSource : OneC77Lexer, ITokenSource {
                 int start = this.InputStream.Index;
                 // Taken before consuming, so the token reports where the literal starts.
                 int line = Line, column = Column;
-                for (int consumed = 0; consumed <= offset; consumed++) this.InputStream.Consume();
+                for (int consumed = 0; consumed < offset; consumed++) this.InputStream.Consume();
                 var charStream = (ICharStream)InputStream;
                 var token = new CommonToken(48, charStream.GetText(Interval.Of(start, this.InputStream.Index - 1))) { StartIndex = start, StopIndex = this.InputStream.Index - 1, Line = line, Column = column, Channel = TokenConstants.DefaultChannel };
                 // Comment lines become spaces of the same length, so the text still matches
