@@ -10,19 +10,13 @@ public class RuleTests
         SyntaxChecker.Check(text, "m.txt", options: options).Diagnostics;
 
     [Fact]
-    public void CapsKeepTheEarliestDiagnostics()
+    public void RecoveryAtSemicolonReportsEachBrokenStatementUpToTheCap()
     {
-        const string text = "А = ;\nБ = ;\nВ = ;";
+        const string text = "А = ;\nБ = * 2;\nВ = ;\nГ = 1;";
 
-        Assert.Equal(3, Diagnostics(text).Count);
+        Assert.Equal([1, 2, 3], Diagnostics(text).Select(d => d.Line));
         Assert.Equal(1, Assert.Single(Diagnostics(text, new SyntaxCheckOptions(StopAfterFirstError: true))).Line);
         Assert.Equal([1, 2], Diagnostics(text, new SyntaxCheckOptions(MaxDiagnostics: 2)).Select(d => d.Line));
-    }
-
-    [Fact]
-    public void RecoveryAtSemicolonReportsEachBrokenStatement()
-    {
-        Assert.Equal([1, 2], Diagnostics("А = ;\nБ = * 2;\nВ = 3;").Select(d => d.Line));
     }
 
     [Fact]
