@@ -145,6 +145,12 @@ internal sealed class SourceChecker(string source, string filePath, SyntaxCheckO
                     var position = PositionCalculator.GetPosition(source, index);
                     collector.Add(new SyntaxDiagnostic(
                         StringTable.DecodedText0(), DiagnosticSeverity.Error, StringTable.DecodedText1(), filePath, position.Line, position.Column, index, 1, token.Text[i].ToString()));
+
+                    // A CRLF break is reported once, at its CR.
+                    if (token.Text[i] == '\r' && i + 1 < token.Text.Length && token.Text[i + 1] == '\n')
+                    {
+                        i++;
+                    }
                 }
             }
         }
