@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 using Antlr4.Runtime;
-using LetterCode = Validation.LetterCase;
+using Validation;
 namespace Ast
 {
-    internal sealed record TreeNode(LetterCode Kind, string Text, List<uint> Children);
+    internal sealed record TreeNode(BlockKind Kind, string Text, List<uint> Children);
     /// <summary>
     /// Expression is an unsigned value with no null form, so HasExpression records whether one is
     /// present.

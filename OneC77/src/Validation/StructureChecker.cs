@@ -12,7 +12,7 @@ namespace Validation;
 /// <remarks>
 /// Stack entries are supplied only by block visitors.
 /// </remarks>
-internal readonly record struct BlockFrame(LetterCase Kind, int ClosingToken, string Name);
+internal readonly record struct BlockFrame(BlockKind Kind, int ClosingToken, string Name);
 
 /// <summary>
 /// Validates non-lexical construct roles that require stack context rather than token recovery.
@@ -24,22 +24,22 @@ internal sealed class BlockStructureVisitor(string source, string filePath, Diag
     /// <summary>
     /// Visits if block and reports missing end token on success or failure.
     /// </summary>
-    public override object? VisitIfBlock(OneC77Parser.IfBlockContext context) => VisitBlock(context, LetterCase.UpperA, OneC77Parser.ENDIF, StringTable.DecodedText18());
+    public override object? VisitIfBlock(OneC77Parser.IfBlockContext context) => VisitBlock(context, BlockKind.UpperA, OneC77Parser.ENDIF, StringTable.DecodedText18());
 
     /// <summary>
     /// Visits while block and reports missing end token on success or failure.
     /// </summary>
-    public override object? VisitWhileBlock(OneC77Parser.WhileBlockContext context) => VisitBlock(context, LetterCase.LowerA, OneC77Parser.ENDDO, StringTable.DecodedText19());
+    public override object? VisitWhileBlock(OneC77Parser.WhileBlockContext context) => VisitBlock(context, BlockKind.LowerA, OneC77Parser.ENDDO, StringTable.DecodedText19());
 
     /// <summary>
     /// Visits for block and reports missing end token on success or failure.
     /// </summary>
-    public override object? VisitForBlock(OneC77Parser.ForBlockContext context) => VisitBlock(context, LetterCase.UpperB, OneC77Parser.ENDDO, StringTable.DecodedText19());
+    public override object? VisitForBlock(OneC77Parser.ForBlockContext context) => VisitBlock(context, BlockKind.UpperB, OneC77Parser.ENDDO, StringTable.DecodedText19());
 
     /// <summary>
     /// Visits try block and reports missing end token on success or failure.
     /// </summary>
-    public override object? VisitTryBlock(OneC77Parser.TryBlockContext context) => VisitBlock(context, LetterCase.LowerB, OneC77Parser.ENDTRY, StringTable.DecodedText20());
+    public override object? VisitTryBlock(OneC77Parser.TryBlockContext context) => VisitBlock(context, BlockKind.LowerB, OneC77Parser.ENDTRY, StringTable.DecodedText20());
 
     /// <summary>
     /// Reports return expression whose top-level logic contains or, and, or comparison operators.
@@ -67,7 +67,7 @@ internal sealed class BlockStructureVisitor(string source, string filePath, Diag
     /// <summary>
     /// Pushes expected block marker, visits children, and reports missing marker.
     /// </summary>
-    private object? VisitBlock(ParserRuleContext context, LetterCase kind, int closingToken, string name)
+    private object? VisitBlock(ParserRuleContext context, BlockKind kind, int closingToken, string name)
     {
         stack.Push(new BlockFrame(kind, closingToken, name));
         // Children are visited before the check, so a missing end in an inner block is reported

@@ -1,6 +1,6 @@
 namespace Validation;
 
-internal enum LetterCase
+internal enum BlockKind
 {
     /// <summary>
     /// Upper cases take even values and lower cases odd ones.
