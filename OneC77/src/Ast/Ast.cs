@@ -8,7 +8,7 @@ namespace Ast
     /// Expression is an unsigned value with no null form, so HasExpression records whether one is
     /// present.
     /// </summary>
-    internal sealed record JumpStatement(ShortCode Kind, string Target, uint Expression, bool HasExpression, uint JumpTarget, uint UnwindCount = 0, ParserRuleContext Source = null);
+    internal sealed record JumpStatement(JumpKind Kind, string Target, uint Expression, bool HasExpression, uint JumpTarget, uint UnwindCount = 0, ParserRuleContext Source = null);
     internal sealed class CodeBlock
     {
         private bool executable;

@@ -1,6 +1,6 @@
 namespace Ast
 {
-    internal enum ShortCode
+    internal enum JumpKind
     {
     }
 }
