@@ -21,7 +21,7 @@ internal sealed class MultilineStringTokenSource : OneC77Lexer, ITokenSource {
     /// Everything else goes to the base lexer, and only those tokens get keyword retyping.
     /// </summary>
     public IToken NextCustomToken() =>
-        this.InputStream.LA(1) == 34 && this.TryReadMultilineString() ? this.pendingStringToken : RemapKeyword(base.NextToken());
+        this.InputStream.LA(1) == '"' && this.TryReadMultilineString() ? this.pendingStringToken : RemapKeyword(base.NextToken());
 
     IToken ITokenSource.NextToken() => NextCustomToken();
 
@@ -64,12 +64,12 @@ internal sealed class MultilineStringTokenSource : OneC77Lexer, ITokenSource {
         {
             int current = this.InputStream.LA(offset);
             // Only lookahead has been used so far, so returning false leaves the stream untouched.
-            if (current == -1)
+            if (current == IntStreamConstants.EOF)
                 return false;
-            if (current == 34)
+            if (current == '"')
             {
                 // A doubled quote is an escaped quote and does not end the literal.
-                if (this.InputStream.LA(offset + 1) == 34)
+                if (this.InputStream.LA(offset + 1) == '"')
                 {
                     offset += 2;
                     continue;
@@ -81,8 +81,7 @@ internal sealed class MultilineStringTokenSource : OneC77Lexer, ITokenSource {
                 // Taken before consuming, so the token reports where the literal starts.
                 int line = Line, column = Column;
                 for (int consumed = 0; consumed < offset; consumed++) this.InputStream.Consume();
-                var charStream = (ICharStream)InputStream;
-                var token = new CommonToken(48, charStream.GetText(Interval.Of(start, this.InputStream.Index - 1))) { StartIndex = start, StopIndex = this.InputStream.Index - 1, Line = line, Column = column, Channel = TokenConstants.DefaultChannel };
+                var token = new CommonToken(OneC77Lexer.STRING, ((ICharStream)InputStream).GetText(Interval.Of(start, this.InputStream.Index - 1))) { StartIndex = start, StopIndex = this.InputStream.Index - 1, Line = line, Column = column, Channel = TokenConstants.DefaultChannel };
                 // Comment lines become spaces of the same length, so the text still matches
                 // StartIndex and StopIndex.
                 token.Text = BlankContinuationComments(token.Text ?? string.Empty);
@@ -91,14 +90,14 @@ internal sealed class MultilineStringTokenSource : OneC77Lexer, ITokenSource {
                 // The stream was advanced directly, so line and column are recomputed from the
                 // text. Example: length 6 with one break at index 2 adds one line and gives column
                 // 3.
-                Line = line + text.Count<char>(ch => ch == '\n');
+                Line = line + text.Count(ch => ch == '\n');
                 Column = text.LastIndexOf('\n') >= 0 ? text.Length - text.LastIndexOf('\n') - 1 : column + text.Length;
                 return true;
             }
-            if (current == 10 || current == 13)
+            if (current == '\n' || current == '\r')
             {
                 // A CR LF pair counts as one line break.
-                int next = current == 13 && this.InputStream.LA(offset + 1) == 10 ? offset + 2 : offset + 1;
+                int next = current == '\r' && this.InputStream.LA(offset + 1) == '\n' ? offset + 2 : offset + 1;
                 while (true)
                 {
                     int ch = this.InputStream.LA(next);
@@ -107,7 +106,7 @@ internal sealed class MultilineStringTokenSource : OneC77Lexer, ITokenSource {
                         next++;
                         continue;
                     }
-                    if (this.InputStream.LA(next) == 47 && this.InputStream.LA(next + 1) == 47)
+                    if (this.InputStream.LA(next) == '/' && this.InputStream.LA(next + 1) == '/')
                     {
                         while (true)
                         {
@@ -122,12 +121,12 @@ internal sealed class MultilineStringTokenSource : OneC77Lexer, ITokenSource {
                         ch = this.InputStream.LA(next);
                         if (!(ch == '\n' || ch == '\r'))
                             break;
-                        next = this.InputStream.LA(next) == 13 && this.InputStream.LA(next + 1) == 10 ? next + 2 : next + 1;
+                        next = this.InputStream.LA(next) == '\r' && this.InputStream.LA(next + 1) == '\n' ? next + 2 : next + 1;
                     }
                 }
                 // Every break inside the literal must lead, past blank and comment lines, to a
                 // "|".
-                if (this.InputStream.LA(next) != 124)
+                if (this.InputStream.LA(next) != '|')
                     return false;
                 hasContinuation = true;
                 offset = next + 1;

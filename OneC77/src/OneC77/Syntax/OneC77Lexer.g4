@@ -1,6 +1,6 @@
 // Tokens of the 1C 7.7 built-in language. The token types are numbered in rule order, and the
-// code relies on these numbers: STRING is 48, types 20, 21, 35 and 37 are keywords, ENDDO through
-// ENDTRY are the block ends and DOLLAR starts four tokens in a row.
+// code relies on these numbers: types 20, 21, 35 and 37 are keywords, ENDDO through ENDTRY are
+// the block ends and DOLLAR starts four tokens in a row.
 lexer grammar OneC77Lexer;
 
 options { caseInsensitive = true; }
