@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Antlr4.Runtime;
 using Antlr4.Runtime.Tree;
+using OneC77.Syntax;
 using OneC77.Syntax.Generated;
 using StringData;
 
@@ -14,15 +15,15 @@ namespace Validation;
 /// </summary>
 internal static class RoutineOrderAnalyzer
 {
-    internal static OneC77.Syntax.RoutineOrderAnalysis AnalyzeModule(OneC77Parser.ModuleContext module)
+    internal static RoutineOrderAnalysis AnalyzeModule(OneC77Parser.ModuleContext module)
     {
         // Methods lacking a name or keyword are dropped. Sorting by keyword offset makes each
         // group's first entry the earliest.
-        OneC77.Syntax.RoutineDeclaration[] declarations = module.methods().method().Select(ToDeclaration).Where(declaration => declaration != null).Cast<OneC77.Syntax.RoutineDeclaration>().OrderBy(declaration => declaration.StartOffset).ToArray<OneC77.Syntax.RoutineDeclaration>();
+        RoutineDeclaration[] declarations = module.methods().method().Select(ToDeclaration).Where(declaration => declaration != null).Cast<RoutineDeclaration>().OrderBy(declaration => declaration.StartOffset).ToArray();
         var definitions = declarations.Where(declaration => !declaration.IsForwardDeclaration).GroupBy(declaration => declaration.Name, StringComparer.OrdinalIgnoreCase).ToDictionary(group => group.Key, group => group.ToArray(), StringComparer.OrdinalIgnoreCase);
         var forwardDeclarations = declarations.Where(declaration => declaration.IsForwardDeclaration).GroupBy(declaration => declaration.Name, StringComparer.OrdinalIgnoreCase).ToDictionary(group => group.Key, group => group.ToArray(), StringComparer.OrdinalIgnoreCase);
-        var calls = new List<OneC77.Syntax.RoutineCall>();
-        var diagnostics = new List<OneC77.Syntax.SyntaxDiagnostic>();
+        var calls = new List<RoutineCall>();
+        var diagnostics = new List<SyntaxDiagnostic>();
         foreach (OneC77Parser.MethodCallContext call in Descendants<OneC77Parser.MethodCallContext>(module))
         {
             // Only a name followed directly by a parenthesis counts as a routine call.
@@ -32,27 +33,25 @@ internal static class RoutineOrderAnalyzer
                 string name = nameToken.Text ?? string.Empty;
                 // Negative start indexes become 0, and the column is made one-based.
                 int callOffset = Math.Max(0, nameToken.StartIndex);
-                calls.Add(new OneC77.Syntax.RoutineCall(name, callOffset, nameToken.Line, nameToken.Column + 1));
-                OneC77.Syntax.RoutineDeclaration[] matchingDefinitions;
+                calls.Add(new RoutineCall(name, callOffset, nameToken.Line, nameToken.Column + 1));
                 // Names with no definition in this module are not checked.
-                if (definitions.TryGetValue(name, out matchingDefinitions) && !matchingDefinitions.Any(declaration => declaration.StartOffset < callOffset))
+                if (definitions.TryGetValue(name, out var matchingDefinitions) && !matchingDefinitions.Any(declaration => declaration.StartOffset < callOffset))
                 {
-                    OneC77.Syntax.RoutineDeclaration[] matchingForwards;
                     // An earlier forward declaration makes the call valid.
-                    if (!forwardDeclarations.TryGetValue(name, out matchingForwards) || !matchingForwards.Any(declaration => declaration.StartOffset < callOffset))
+                    if (!forwardDeclarations.TryGetValue(name, out var matchingForwards) || !matchingForwards.Any(declaration => declaration.StartOffset < callOffset))
                     {
-                        OneC77.Syntax.RoutineDeclaration declaration = matchingDefinitions[0];
+                        RoutineDeclaration declaration = matchingDefinitions[0];
                         string reference = declaration.Kind + StringTable.DecodedText105() + declaration.Name + StringTable.DecodedText106();
                         // The highlighted length is at least 1.
-                        diagnostics.Add(new OneC77.Syntax.SyntaxDiagnostic(StringTable.DecodedText107(), OneC77.Syntax.DiagnosticSeverity.Error, $"{declaration.Name}{StringTable.DecodedText108()}{nameToken.Line}{StringTable.DecodedText109()}{reference}{StringTable.DecodedText110()}", null, nameToken.Line, nameToken.Column + 1, callOffset, Math.Max(1, nameToken.StopIndex - nameToken.StartIndex + 1), declaration.Name));
+                        diagnostics.Add(new SyntaxDiagnostic(StringTable.DecodedText107(), DiagnosticSeverity.Error, $"{declaration.Name}{StringTable.DecodedText108()}{nameToken.Line}{StringTable.DecodedText109()}{reference}{StringTable.DecodedText110()}", null, nameToken.Line, nameToken.Column + 1, callOffset, Math.Max(1, nameToken.StopIndex - nameToken.StartIndex + 1), declaration.Name));
                     }
                 }
             }
         }
-        return new OneC77.Syntax.RoutineOrderAnalysis(true, declarations, calls.OrderBy(routineCall => routineCall.Offset).ToArray<OneC77.Syntax.RoutineCall>(), diagnostics);
+        return new RoutineOrderAnalysis(true, declarations, calls.OrderBy(routineCall => routineCall.Offset).ToArray(), diagnostics);
     }
 
-    private static OneC77.Syntax.RoutineDeclaration? ToDeclaration(OneC77Parser.MethodContext method)
+    private static RoutineDeclaration? ToDeclaration(OneC77Parser.MethodContext method)
     {
         OneC77Parser.ProcedureContext procedure = method.procedure();
         if (procedure != null)
@@ -63,12 +62,12 @@ internal static class RoutineOrderAnalyzer
         return null;
     }
 
-    private static OneC77.Syntax.RoutineDeclaration? CreateDeclaration(OneC77Parser.MethodHeaderContext? header, IToken? keyword, bool isForward, string kind)
+    private static RoutineDeclaration? CreateDeclaration(OneC77Parser.MethodHeaderContext? header, IToken? keyword, bool isForward, string kind)
     {
         IToken? nameToken = header?.IDENTIFIER()?.Symbol;
         if (nameToken == null || keyword == null)
             return null;
-        return new OneC77.Syntax.RoutineDeclaration(nameToken.Text ?? string.Empty, kind, isForward, Math.Max(0, keyword.StartIndex), keyword.Line, keyword.Column + 1);
+        return new RoutineDeclaration(nameToken.Text ?? string.Empty, kind, isForward, Math.Max(0, keyword.StartIndex), keyword.Line, keyword.Column + 1);
     }
 
     /// <summary>
