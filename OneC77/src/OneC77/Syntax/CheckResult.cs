@@ -12,6 +12,6 @@ namespace OneC77.Syntax;
 /// <param name="UnresolvedReferences">Перечень ссылок, которые не удалось разрешить в контексте.</param>
 public sealed record CheckResult(
     bool IsSyntaxValid,
-    Boolean? IsContextValid,
+    bool? IsContextValid,
     IReadOnlyList<Diagnostic> Diagnostics,
     IReadOnlyList<UnresolvedReference> UnresolvedReferences);
